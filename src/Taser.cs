@@ -43,6 +43,11 @@ namespace Taser
             Hooking.OnPostFireGun += OnFireGun;
         }
 
+        private void OnDestroy()
+        {
+            Hooking.OnPostFireGun -= OnFireGun;
+        }
+
         private void OnFireGun(Gun instance)
         {
             if (instance.GetInstanceID() != uuid) return;
@@ -112,6 +117,7 @@ namespace Taser
                 float thingy = Mathf.Lerp(0.25f, 1f, Time.time - start);
 
                 yield return new WaitForFixedUpdate();
+                if (col == null || gun == null) break;
 
                 lr1.SetPositions(new[]
                 {

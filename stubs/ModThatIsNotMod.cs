@@ -3,7 +3,6 @@ using System.Globalization;
 using HarmonyLib;
 using StressLevelZero.Props.Weapons;
 using UnityEngine;
-using UnityEngine.Audio;
 
 namespace ModThatIsNotMod
 {
