@@ -3,6 +3,7 @@ using System.Globalization;
 using HarmonyLib;
 using StressLevelZero.Props.Weapons;
 using UnityEngine;
+using UnityEngine.Audio;
 
 namespace ModThatIsNotMod
 {

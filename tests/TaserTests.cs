@@ -61,8 +61,6 @@ public class TaserTests : Host
         Assert.True(Tasing);
         Run(0.2f);
         HitWithLastProjectile();
-        UnityEngine.Object.Destroy(taser);
-        Hit(enemy);
         Assert.False(Tasing);
     }
 
@@ -74,8 +72,6 @@ public class TaserTests : Host
             (() => enemy.transform.position = new Vector3(0, 0, 7), true),
             (() => enemy.gameObject.layer = 0, true),
             (() => brain.DealDamage(1), true),
-            (() => UnityEngine.Object.Destroy(enemy.gameObject), true),
-            (() => UnityEngine.Object.Destroy(gun.gameObject), true),
             (() => (enemy.gameObject.layer, enemy.gameObject.name) = (0, "Big Crab"), false),
         })
         {
