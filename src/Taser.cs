@@ -114,7 +114,7 @@ namespace Taser
                     break;
                 // Shake scale ramps from 0.25 to 1 over the first second, e.g. 0.5 s in gives
                 // 0.625, then stays at 1.
-                float thingy = Mathf.Lerp(0.25f, 1f, Time.time - start);
+                float shakeScale = Mathf.Lerp(0.25f, 1f, Time.time - start);
 
                 yield return new WaitForFixedUpdate();
                 if (col == null || gun == null) break;
@@ -144,7 +144,7 @@ namespace Taser
                     random.z = UnityEngine.Random.RandomRange(-3f, 3f);
                     // Horizontal jitter up to 3 with almost no vertical part, scaled by mass so
                     // light and heavy bodies shake alike.
-                    r.AddForce(random * r.mass * 7.5f * strength * thingy);
+                    r.AddForce(random * r.mass * 7.5f * strength * shakeScale);
                 }
             }
 
